@@ -1,0 +1,122 @@
+using UnityEngine;
+
+public class EnemyControllerOrc : MonoBehaviour
+{
+    private CuboldController cBase;
+    private Transform target;
+    private NavMeshAgent agent;
+    public GameObject spawningAttackParticle;
+    private Rigidbody rigidBody;
+    private float timer;
+    private AI_ACTION aiAction;
+    private bool attackDone;
+    private bool flying;
+    public bool ThinkYouself = true;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        this.target = GameObject.FindGameObjectWithTag("Player").transform;
+        this.cBase = this.GetComponent<CuboldController>();
+        this.rigidBody = this.GetComponent<Rigidbody>();
+        this.agent = this.GetComponent<NavMeshAgent>();
+        this.agent.autoBraking = false;
+        this.agent.enabled = false;
+        this.agent.updateRotation = false;
+        this.aiAction = AI_ACTION.AI_IDDLE;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+
+    public float GetDistanceToTarget()
+    {
+        return Vector3.Distance(this.transform.position, target.position);
+    }
+
+    private void DetectTargets()
+    {
+
+    }
+
+    public void TakeDamage(Vector3 dir, int dmg, int str)
+    {
+        if(this.rigidBody && str >= 2)
+        {
+            this.agent.enabled = false;
+            this.rigidBody.AddForce(dir * 8f * UnityEngine.Random.Range(0.6f, 1.5f), ForceMode.Impulse);
+            this.flying = true;
+        }
+    }
+
+    public void ChangeAction(AI_ACTION act)
+    {
+        if(this.aiAction == AI_ACTION.ATTACK)
+        {
+            return;
+        }
+
+        this.aiAction = act;
+    }
+
+    void FixedUpdate()
+    {
+        if(this.flying)
+        {
+            if(this.rigidBody.velocity.y <= 0 && this.cBase.IsGrounded())
+            {
+                this.flying = false;
+                this.agent.enabled = true;
+            }
+            return;
+        }
+
+        if(this.aiAction == AI_ACTION.ATTACK)
+        {
+            timer += Time.deltaTime;
+            if(timer > 0.5 && !attackDone)
+            {
+                this.cBase.activeWeapon.GetComponent<WeaponTrigger>().isAttacking = true;
+                this.attackDone = true;
+                Instantiate(this.spawningAttackParticle, GetComponent<CuboldController>().activeWeapon.transform.position, Quaternion.Euler(-90,0,0));
+            }
+            if(timer > 0.9)
+            {
+                this.cBase.activeWeapon.GetComponent<WeaponTrigger>().isAttacking = false;
+                this.aiAction = AI_ACTION.AI_IDDLE;
+            }
+        }
+
+        if (this.aiAction == AI_ACTION.AI_IDDLE && this.ThinkYouself && Vector3.Distance(this.transform.position, target.position) < 9f)
+        {
+            this.agent.enabled = true;
+            this.agent.destination = target.position;
+            this.aiAction = AI_ACTION.AI_HUNTING;
+        }
+        if (this.aiAction == AI_ACTION.AI_HUNTING)
+        {
+            this.agent.destination = target.position;
+            float dis = Vector3.Distance(this.transform.position, target.position);
+            if (dis < 2f)
+            {
+                this.attackDone = false;
+                this.timer = 0.0f;
+                this.cBase.changeAnimation("attack");
+                this.aiAction = AI_ACTION.ATTACK;
+            }
+            else if (this.ThinkYouself && dis > 12f)
+            {
+                this.aiAction = AI_ACTION.AI_IDDLE;
+                this.agent.enabled = false;
+            }
+        }
+
+        if (this.cBase && this.aiAction != AI_ACTION.ATTACK)
+        {
+            this.cBase.ProcessMovement(this.agent.desiredVelocity);
+        }
+    }
+}
