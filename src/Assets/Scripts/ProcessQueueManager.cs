@@ -180,7 +180,7 @@ public class ProcessQueueManager : MonoBehaviour {
 		proccesses.Add (element);
 	}
 
-	public void InsertText(string speaker, string message, int textboxId, bool closeOnEnd, bool waitUntilDone = false)
+	public void InsertText(string speaker, string message, int textboxId = 0, bool closeOnEnd = false, bool waitUntilDone = true, bool newPage = false)
 	{
 		ProcessElement element = new ProcessElement ();
 		element.id = 4;
@@ -188,7 +188,7 @@ public class ProcessQueueManager : MonoBehaviour {
 		element.string_param1 = speaker;
 		element.string_param2 = message;
 		element.int_param1 = textboxId;
-		element.bool_param1 = closeOnEnd;
+		element.bool_param1 = closeOnEnd || newPage;
 
 		proccesses.Add (element);
 	}
