@@ -119,7 +119,7 @@ public class CuboldBase : MonoBehaviour {
 			}
 			float val = originalLocalPos.y + JumpOffset;
 			transform.localPosition = new Vector3(originalLocalPos.x, 
-			                                         originalLocalPos.y + val, 
+			                                         val, 
 			                                         originalLocalPos.z);
 		}
 	}

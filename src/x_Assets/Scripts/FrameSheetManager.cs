@@ -277,7 +277,7 @@ public class FrameSheetManager
 
                     int run = index + i_y * createFrom.width + tmpX + 1;
                     ///move RIGHT
-                    while (tmpX < sizeX + x1 && colorArr[run].a != 0 && !visitFlag[run])
+                    while (tmpX + 1 < sizeX && colorArr[run].a != 0 && !visitFlag[run])
                     {
                         tmpX++;
                         visitFlag[run] = true;
@@ -285,7 +285,7 @@ public class FrameSheetManager
                     }
                     ///move DOWN
                     run = index + (tmpY + 1) * createFrom.width + tmpX;
-                    while (tmpY + 1 < sizeY + y1 && colorArr[run].a != 0 && !visitFlag[run])
+                    while (tmpY + 1 < sizeY && colorArr[run].a != 0 && !visitFlag[run])
                     {
                         //test if the whole line is filled and visited on run
                         bool allPossible = true;
