@@ -130,11 +130,10 @@ public class CuboldBase : MonoBehaviour {
 			counter = 0.0f;
 			activeFrameId++;
 			if(activeFrameId >= activeAnimation.getFrameCount()) {
+				activeFrameId = 0;
 				if(NextAnimationName.Length > 0) {
 					changeAnimation (NextAnimationName);		
 					NextAnimationName = string.Empty;
-				} else {
-					activeFrameId = 0;
 				}
 			} 
 			changeFrame(activeAnimation.getFrame(activeFrameId));
