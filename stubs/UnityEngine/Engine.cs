@@ -109,12 +109,19 @@ namespace UnityEngine
             return m;
         }
 
-        // Calls a message by name, private ones too, where the behaviour has it.
+        // Calls a message by name, private ones too, where the behaviour has it; an exception is logged and the frame goes on.
         internal static void Send(Component c, string message, params object[] args)
         {
             MethodInfo m = Method(c.GetType(), message);
-            if (m != null && m.GetParameters().Length == args.Length)
-                m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null);
+            try
+            {
+                if (m != null && m.GetParameters().Length == args.Length)
+                    m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null);
+            }
+            catch (Exception e)
+            {
+                Debug.Log(e);
+            }
         }
 
         static void Kill(Object target)
