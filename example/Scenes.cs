@@ -114,7 +114,7 @@ public static class Scenes
         manager.EntryPoint = "EntryPoint";
 
         CuboldController player = Cubold("player", new Vector3(0, 0, -5), null, 0, 3,
-            "cubold_base_1", "cubold_head_1", "cubold_feet_1", "cubold_hand_1", "cubold_hand_1", "cloth_1", "hair_1", "weapon_2");
+            "cubold_base_1", "cubold_head_1", "cubold_feet_1", "cubold_hand_1", "cubold_hand_1", "cloth_2", "hair_3", "weapon_2");
         player.tag = "Player";
         player.GetComponent<Rigidbody>().mass = 10;
         player.footsteps = player.gameObject.AddComponent<ParticleSystem>();
@@ -174,7 +174,7 @@ public static class Scenes
             trigger.force = 1;
             BoxCollider reach = weapon.AddComponent<BoxCollider>();
             reach.isTrigger = true;
-            reach.size = Vector3.one * (team == 0 ? 24 : 64);
+            reach.size = Vector3.one * (team == 0 ? 24 : 96);
             ctrl.activeWeapon = weapon;
         }
         return ctrl;
@@ -295,6 +295,7 @@ public static class Scenes
             DestructionParameter destruction = piece.AddComponent<DestructionParameter>();
             destruction.bounce = 2;
             destruction.randomRotation = true;
+            destruction.dyingSpeed = 0.5f;
         }
         GameObject polygon = Make("polygon", new Vector3(0, 0, 20), level);
         polygon.AddComponent<MeshFilter>();
