@@ -48,9 +48,7 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center;
         public float radius = 0.5f;
-        internal override Vector3 Center => center;
         internal override Vector3 Extents => new Vector3(radius, radius, radius);
     }
 
