@@ -301,6 +301,7 @@ public class JobTests
         Play.Frames(160);
         Assert.Equal(0, gs.FadePanel.canvasRenderer.GetAlpha());
         Assert.True(gs.soundSystem.CastleIntro.isPlaying);
+        Assert.Equal(20, gs.CameraAnchor.transform.rotation.eulerAngles.x, 1);
     }
 
     [Fact]

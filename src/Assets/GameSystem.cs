@@ -229,6 +229,7 @@ public class GameSystem : MonoBehaviour
         rotationTimeTo = 0;
         ActiveCameraRotation = cameraRotationStandard;
         cameraRotationTo = ActiveCameraRotation;
+        resetRotation = cameraRotationStandard;
         
     }
 
