@@ -47,7 +47,7 @@ public static class Program
         string playing = string.Join(",", UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>().Where(a => a.isPlaying).Select(a => a.name));
         return $"[frame {Engine.frameCount}] player {(player ? player.transform.position.ToString() : "gone")} | hearts {gs.lifeBar.GetDisplayedHp()}/{containers}"
             + $" | bone {group.boneText.text} fresh {group.freshText.text} rotten {group.rottenText.text} princess {(group.princessAll.activeSelf ? group.princessText.text : "off")}"
-            + $" | text \"{gs.processQueueManager.mainTextBox.fill.text}\" | active {gs.gameActive} input {gs.characterInput} paused {gs.gamePaused}"
+            + $" | text \"{(gs.processQueueManager.mainTextBox.IsOpen() ? gs.processQueueManager.mainTextBox.fill.text : "")}\" | active {gs.gameActive} input {gs.characterInput} paused {gs.gamePaused}"
             + $" | fade {gs.FadePanel.canvasRenderer.GetAlpha():F2} | playing {playing}";
     }
 }

@@ -128,6 +128,9 @@ public static class Scenes
         parts[0].GetComponent<PlayerParameter>().addedHP = 3;
         parts[5].gameObject.SetActive(false);
         parts[6].gameObject.SetActive(false);
+        parts[6].transform.parent = parts[1].transform;
+        parts[6].transform.localPosition = Vector3.up * 4;
+        parts[6].fixPoint = "top";
         gs.collectItemUI.player = player.gameObject;
     }
 

@@ -95,18 +95,9 @@ public class JobTests
         GameSystem gs = Play.Start();
         CuboldController plant = Play.Find("plant").GetComponent<CuboldController>();
         GameObject part = plant.transform.GetChild(0).gameObject;
-        GameObject leaf = new GameObject("leaf");
-        leaf.transform.parent = part.transform;
-        leaf.AddComponent<CuboldBase>().spriteName = "knight";
-        leaf.GetComponent<CuboldBase>().fixPoint = "top";
-        leaf.AddComponent<MeshFilter>();
-        leaf.AddComponent<MeshRenderer>();
-        Play.Frames(1);
         plant.changeAnimation("walk");
         Assert.Same(Play.Frame("zombieplant", "f0"), Play.MeshOf(part));
-        Assert.Same(Play.Frame("knight", "f0"), Play.MeshOf(leaf));
         Assert.True(Play.Until(() => Play.MeshOf(part) == Play.Frame("zombieplant", "f1"), 6));
-        Assert.Same(Play.Frame("knight", "f1"), Play.MeshOf(leaf));
         Play.Frames(6);
         Assert.Same(Play.Frame("zombieplant", "f0"), Play.MeshOf(part));
         plant.setNextAnimation("jump");
@@ -117,6 +108,16 @@ public class JobTests
         part.GetComponent<CuboldBase>().ChangeObject("gargoyle_1");
         Play.Frames(6);
         Assert.Same(Play.Frame("gargoyle_1", "f1"), Play.MeshOf(part));
+
+        CuboldController player = Play.Player.GetComponent<CuboldController>();
+        player.hair.gameObject.SetActive(true);
+        Input.SetAxis("Horizontal", 1);
+        foreach (string f in new[] { "f1", "f0" })
+        {
+            Assert.True(Play.Until(() => Play.MeshOf(player.head.gameObject) == Play.Frame("cubold_head_1", f), 10));
+            Assert.Same(Play.Frame("hair_3", f), Play.MeshOf(player.hair.gameObject));
+        }
+        Input.SetAxis("Horizontal", 0);
 
         CuboldBase head = Play.Player.transform.GetChild(1).GetComponent<CuboldBase>();
         head.AddJumpVal(16);
