@@ -18,6 +18,7 @@ public class CuboldBase : MonoBehaviour {
 	private int activeFrameId;
 	private float JumpOffset;
 	private Vector3 originalLocalPos;
+	private Material ownMaterial;
 
 	
 	void Awake () {
@@ -92,9 +93,9 @@ public class CuboldBase : MonoBehaviour {
 
 			GetComponent<MeshFilter>().mesh = frame.getMesh();
 			if(GetComponent<Renderer>().sharedMaterial != null) {
-				Material mat = new Material(GetComponent<Renderer>().sharedMaterial);
+				Material mat = GetComponent<Renderer>().sharedMaterial == ownMaterial ? ownMaterial : new Material(GetComponent<Renderer>().sharedMaterial);
 				mat.mainTexture = frame.getTexture();
-				GetComponent<Renderer>().sharedMaterial = mat;
+				GetComponent<Renderer>().sharedMaterial = ownMaterial = mat;
 			}
 			
 			foreach (Transform child in transform) {
@@ -136,7 +137,8 @@ public class CuboldBase : MonoBehaviour {
 					NextAnimationName = string.Empty;
 				}
 			} 
-			changeFrame(activeAnimation.getFrame(activeFrameId));
+			if(activeAnimation != null)
+				changeFrame(activeAnimation.getFrame(activeFrameId));
 		}
 	}
 }

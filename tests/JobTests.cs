@@ -64,6 +64,7 @@ public class JobTests
         Assert.Equal((0.25f, 0.5f), (mesh.uv.Min(v => v.x), mesh.uv.Max(v => v.x)));
         Assert.Equal((0.75f, 1f), (mesh.uv.Min(v => v.y), mesh.uv.Max(v => v.y)));
         Assert.Equal(new IntVector2(8, 16), sheet.GetFrame("f0").GetFixpoint("top"));
+        Assert.Equal(new IntVector2(0, 0), sheet.GetFrame("f1").GetFixpoint("top"));
         Assert.Equal(2, sheet.getAnimation("walk").getFrameCount());
         Assert.NotNull(gs.GetFrameMesh("weapon_4", "iddle1"));
         Assert.Null(gs.getFrameSheet("nothing"));
@@ -77,6 +78,16 @@ public class JobTests
         Assert.Equal(16, Play.MeshOf(a).vertices.Length);
         Assert.Same(Play.MeshOf(a), Play.MeshOf(b));
         Assert.Same(a.GetComponent<ObjectGen>().texture, a.GetComponent<MeshRenderer>().sharedMaterial.mainTexture);
+
+        // A piece with no renderer gets one; a finer texture keeps the depth centred.
+        ObjectGen bare = new GameObject("bare").AddComponent<ObjectGen>();
+        bare.texture = a.GetComponent<ObjectGen>().texture;
+        bare.textureSource = new Rect(0, 0, 8, 8);
+        bare.textureScaling = 2;
+        bare.depth = 4;
+        Play.Frames(1);
+        Assert.Same(bare.texture, bare.GetComponent<MeshRenderer>().sharedMaterial.mainTexture);
+        Assert.Equal((-1f, 1f), (Play.MeshOf(bare.gameObject).vertices.Min(v => v.z), Play.MeshOf(bare.gameObject).vertices.Max(v => v.z)));
     }
 
     [Fact]
@@ -105,9 +116,11 @@ public class JobTests
         Assert.Same(Play.Frame("zombieplant", "f1"), Play.MeshOf(part));
         Assert.Same(part.GetComponent<MeshRenderer>().sharedMaterial.mainTexture, Resources.Load("textures/cubold"));
 
+        Material own = part.GetComponent<MeshRenderer>().sharedMaterial;
         part.GetComponent<CuboldBase>().ChangeObject("gargoyle_1");
         Play.Frames(6);
         Assert.Same(Play.Frame("gargoyle_1", "f1"), Play.MeshOf(part));
+        Assert.Same(own, part.GetComponent<MeshRenderer>().sharedMaterial);
 
         CuboldController player = Play.Player.GetComponent<CuboldController>();
         player.hair.gameObject.SetActive(true);
@@ -325,6 +338,8 @@ public class JobTests
         Play.Put(Play.Player, 110);
         Play.Frames(2);
         Assert.True(zombie.zombieRenderer.enabled);
+        Play.Frames(30);
+        Assert.False(Play.Until(() => Play.MeshOf(zombie.transform.GetChild(0).gameObject) == Play.Frame("zombie_1", "f1"), 40));
         Assert.True(Play.Until(() => zombie.GetComponent<NavMeshAgent>().enabled, 100));
         Play.Frames(30);
         Assert.True(zombie.transform.position.x < 114);
@@ -373,6 +388,8 @@ public class JobTests
         Assert.Null(Play.Find("fire(Clone)"));
         Play.Put(Play.Player, gargoyle.transform.position.x - 3);
         Assert.True(Play.Until(() => Play.Find("fire(Clone)") != null, 20));
+        Play.Frames(110);
+        Assert.True(UnityEngine.Object.FindObjectsOfType(typeof(WeaponProjectileFire)).Length <= 1);
     }
 
     [Fact]
@@ -480,6 +497,7 @@ public class JobTests
 
         gs.pauseMenue.select(1);
         Assert.Equal((gs.pauseMenue.fillColorSelect, gs.pauseMenue.fillColorDeselect), (gs.pauseMenue.quitFill.color, gs.pauseMenue.continueFill.color));
+        Assert.InRange(gs.pauseMenue.continueOutline.color.r, 0.1f, 0.2f);
     }
 
     [Fact]
@@ -637,6 +655,11 @@ public class JobTests
         Play.Put(Play.Player, -41);
         Play.Frames(2);
         Assert.True(sound.CastleIntro.isPlaying);
+        Play.Put(Play.Player, -35);
+        Play.Frames(2);
+        Play.Put(Play.Player, -41);
+        Play.Frames(120);
+        Assert.Equal((true, 1f), (sound.CastleIntro.isPlaying || sound.CastleLoop.isPlaying, sound.CastleLoop.volume));
     }
 
     [Fact]

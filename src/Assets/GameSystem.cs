@@ -218,7 +218,7 @@ public class GameSystem : MonoBehaviour
         }
     }
 
-    void onDestroy()
+    void OnDestroy()
     {
         instance = null;
     }

@@ -102,7 +102,7 @@ public class ObjectGen : MonoBehaviour
 
         mf.mesh = m;
 
-        Material ma = new Material(mr.sharedMaterial);
+        Material ma = mr.sharedMaterial != null ? new Material(mr.sharedMaterial) : new Material(Shader.Find("Standard"));
 
 
         ma.mainTexture = texture;

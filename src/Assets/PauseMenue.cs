@@ -14,11 +14,11 @@ public class PauseMenue : MonoBehaviour
 
     public int selection;
 
-    public Color outlineColorDeselect = new Color(34, 34, 34, 255);
-    public Color fillColorDeselect = new Color(94, 94, 94, 255);
+    public Color outlineColorDeselect = new Color32(34, 34, 34, 255);
+    public Color fillColorDeselect = new Color32(94, 94, 94, 255);
 
-    public Color outlineColorSelect = new Color(255, 255, 255, 255);
-    public Color fillColorSelect = new Color(94, 94, 94, 255);
+    public Color outlineColorSelect = new Color32(255, 255, 255, 255);
+    public Color fillColorSelect = new Color32(94, 94, 94, 255);
 
     public void select(int id)
     {

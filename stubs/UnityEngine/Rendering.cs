@@ -53,11 +53,18 @@ namespace UnityEngine
 
         public Material() { }
 
+        public Material(Shader shader) { }
+
         public Material(Material source)
         {
             mainTexture = source.mainTexture;
             color = source.color;
         }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public class MeshFilter : Component

@@ -126,7 +126,10 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1, 1);
     }
 
-    public record struct Color32(byte r, byte g, byte b, byte a);
+    public record struct Color32(byte r, byte g, byte b, byte a)
+    {
+        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+    }
 
     public record struct Rect(float x, float y, float width, float height);
 

@@ -107,6 +107,7 @@ public class EnemyController : MonoBehaviour
             this.cBase.changeAnimation("spawn");
             this.cBase.setNextAnimation("iddle");
             StartCoroutine(this.setIddle());
+            this.aiAction = AI_ACTION.AI_ACTIVE;
         }
 
         if (this.aiAction == AI_ACTION.AI_IDDLE && this.ThinkYouself && Vector3.Distance(this.transform.position, target.position) < 9f)
@@ -133,7 +134,7 @@ public class EnemyController : MonoBehaviour
             }
         }
 
-        if (this.cBase && this.aiAction != AI_ACTION.ATTACK && this.aiAction != AI_ACTION.AI_HIDDEN)
+        if (this.cBase && this.aiAction != AI_ACTION.ATTACK && this.aiAction != AI_ACTION.AI_HIDDEN && this.aiAction != AI_ACTION.AI_ACTIVE)
         {
             this.cBase.ProcessMovement(this.agent.desiredVelocity);
         }

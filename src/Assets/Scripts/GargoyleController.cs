@@ -103,6 +103,7 @@ public class GargoyleController : MonoBehaviour
             {
                 this.aiAction = AI_ACTION.ATTACK;
                 this.attackDone = false;
+                this.timer = 0.0f;
             }
             else
             if(this.nextRandomPointIn <= 0f)

@@ -50,6 +50,8 @@ public class SoundSystem : MonoBehaviour {
 				intro.volume = 1.0f - val;
 			loop.volume = 1.0f - val; 
 			yield return 0;
+			if ((loop == ThemeLoop && ThemePlaying) || (loop == WoodsLoop && WoodsPlaying) || (loop == CastleLoop && CastlePlaying) || (loop == IntroLoop && IntroPlaying))
+				yield break; // the theme was started again: leave it playing
 			timer += Time.deltaTime;
 		} 
 		if(intro != null)

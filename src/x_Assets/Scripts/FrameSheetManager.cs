@@ -65,8 +65,8 @@ public class FrameSheetManager
     public void loadCharacterDef(string file)
     {
         TextAsset xmlData = (TextAsset)Resources.Load(file, typeof(TextAsset));
-        XmlDocument xmlDoc = new XmlDocument(); // xmlDoc is the new xml document.
-        xmlDoc.LoadXml(xmlData.text); // load the file.
+        XmlDocument xmlDoc = xmlData != null ? new XmlDocument() : null; // xmlDoc is the new xml document.
+        xmlDoc?.LoadXml(xmlData.text); // load the file.
 
         if (xmlDoc != null)
         {
@@ -128,6 +128,8 @@ public class FrameSheetManager
                             {
                                 string frameName = ((XmlElement)child).GetAttribute("name").ToString();
                                 int[] locations = new int[4];
+                                fixpointNames.Clear();
+                                fixpoints.Clear();
 
                                 for (int j2 = 0; j2 < child.ChildNodes.Count; ++j2)
                                 {
@@ -154,7 +156,7 @@ public class FrameSheetManager
                                 }
 
                                 objectScaling = 1f/((float)scaling);
-                                Mesh mesh = createMesh(texture, locations[0]*scaling, locations[1]*scaling, locations[2]*scaling, locations[3]*scaling, thickness, true, true, true, true);
+                                Mesh mesh = texture ? createMesh(texture, locations[0]*scaling, locations[1]*scaling, locations[2]*scaling, locations[3]*scaling, thickness, true, true, true, true) : null;
                                 if (mesh)
                                 {
                                     
@@ -351,19 +353,19 @@ public class FrameSheetManager
         newVertices.Add(new Vector3(mainX + modSizeX, mainY + modSizeY, de));
         newVertices.Add(new Vector3(mainX, mainY + modSizeY, de));
 
-        newVertices.Add(new Vector3(mainX, mainY, de + depth));
-        newVertices.Add(new Vector3(mainX + modSizeX, mainY, de + depth));
-        newVertices.Add(new Vector3(mainX + modSizeX, mainY + modSizeY, de + depth));
-        newVertices.Add(new Vector3(mainX, mainY + modSizeY, de + depth));
+        newVertices.Add(new Vector3(mainX, mainY, de + depth * objectScaling));
+        newVertices.Add(new Vector3(mainX + modSizeX, mainY, de + depth * objectScaling));
+        newVertices.Add(new Vector3(mainX + modSizeX, mainY + modSizeY, de + depth * objectScaling));
+        newVertices.Add(new Vector3(mainX, mainY + modSizeY, de + depth * objectScaling));
 
         newVertices.Add(new Vector3(mainX, mainY, de));
         newVertices.Add(new Vector3(mainX + modSizeX, mainY, de));
         newVertices.Add(new Vector3(mainX + modSizeX, mainY + modSizeY, de));
         newVertices.Add(new Vector3(mainX, mainY + modSizeY, de));
-        newVertices.Add(new Vector3(mainX, mainY, de + depth));
-        newVertices.Add(new Vector3(mainX + modSizeX, mainY, de + depth));
-        newVertices.Add(new Vector3(mainX + modSizeX, mainY + modSizeY, de + depth));
-        newVertices.Add(new Vector3(mainX, mainY + modSizeY, de + depth));
+        newVertices.Add(new Vector3(mainX, mainY, de + depth * objectScaling));
+        newVertices.Add(new Vector3(mainX + modSizeX, mainY, de + depth * objectScaling));
+        newVertices.Add(new Vector3(mainX + modSizeX, mainY + modSizeY, de + depth * objectScaling));
+        newVertices.Add(new Vector3(mainX, mainY + modSizeY, de + depth * objectScaling));
 
 
         newTriangles.Add(3 + indexstart);
