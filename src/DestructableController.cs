@@ -207,9 +207,9 @@ public class DestructableController : MonoBehaviour {
 							}
 
 							rigid.AddForce(dir*(8.0f*Random.Range(0.3f,1.0f)), ForceMode.Impulse);
-							int i1 = 10;
-							int i2 = 50;
-							rigid.AddTorque(new Vector3(Random.Range(i1,i2),Random.Range(i1,i2),Random.Range(i1,i2)));
+							int minTorque = 10;
+							int maxTorque = 50;
+							rigid.AddTorque(new Vector3(Random.Range(minTorque,maxTorque),Random.Range(minTorque,maxTorque),Random.Range(minTorque,maxTorque)));
 
 							DyingObject dying = o.AddComponent<DyingObject>();
 							dying.DeathParticleSpawn = "ParticleEffect1";
@@ -242,16 +242,16 @@ public class DestructableController : MonoBehaviour {
 							randomBounce = para.randomRotation;
 							dying.dyingSpeed = para.dyingSpeed;
 						}
-						int i1 = 10;
-						int i2 = 50;
+						int minTorque = 10;
+						int maxTorque = 50;
 						if(randomBounce) {
-							i1 = 0;
-							i2 = 360;
+							minTorque = 0;
+							maxTorque = 360;
 						}
 						if(bounceBack > 0.0f) {
 							rigid.AddForce(Vector2.up*bounceBack*((float)Random.Range(10,20)*0.1f), ForceMode.Impulse);
 						}
-						rigid.AddTorque(new Vector3(Random.Range(i1,i2),Random.Range(i1,i2),Random.Range(i1,i2)));
+						rigid.AddTorque(new Vector3(Random.Range(minTorque,maxTorque),Random.Range(minTorque,maxTorque),Random.Range(minTorque,maxTorque)));
 
 					
 					}
@@ -260,34 +260,34 @@ public class DestructableController : MonoBehaviour {
 		} else {
 			FlashAllChildren();
 
-			EnemyController scr = GetComponent<EnemyController>();
-			if(scr != null) {
-				scr.TakeDamage(dir, dmg, force);
+			EnemyController zombie = GetComponent<EnemyController>();
+			if(zombie != null) {
+				zombie.TakeDamage(dir, dmg, force);
 			}
 
-			EnemyControllerPlant scr2 = GetComponent<EnemyControllerPlant>();
-			if(scr2 != null) {
-				scr2.TakeDamage(dir, dmg, force);
+			EnemyControllerPlant plant = GetComponent<EnemyControllerPlant>();
+			if(plant != null) {
+				plant.TakeDamage(dir, dmg, force);
 			}
 
-			EnemyControllerOrc scr3 = GetComponent<EnemyControllerOrc>();
-			if(scr3 != null) {
-				scr3.TakeDamage(dir, dmg, force);
+			EnemyControllerOrc orc = GetComponent<EnemyControllerOrc>();
+			if(orc != null) {
+				orc.TakeDamage(dir, dmg, force);
 			}
 
-			GargoyleController scr4 = GetComponent<GargoyleController>();
-			if(scr4 != null) {
-				scr4.TakeDamage(dir, dmg, force);
+			GargoyleController gargoyle = GetComponent<GargoyleController>();
+			if(gargoyle != null) {
+				gargoyle.TakeDamage(dir, dmg, force);
 			}
 
-			PlayerController scr5 = GetComponent<PlayerController>();
-			if(scr5 != null) {
-				scr5.TakeDamage(dir, dmg, force);
+			PlayerController player = GetComponent<PlayerController>();
+			if(player != null) {
+				player.TakeDamage(dir, dmg, force);
 			}
 
-			EnemyControllerShroom scr6 = GetComponent<EnemyControllerShroom>();
-			if(scr6 != null) {
-				scr6.TakeDamage(dir, dmg, force);
+			EnemyControllerShroom shroom = GetComponent<EnemyControllerShroom>();
+			if(shroom != null) {
+				shroom.TakeDamage(dir, dmg, force);
 			}
 		}
 	}

@@ -87,12 +87,12 @@ public class CollectItemUI : MonoBehaviour
         if(this.rangeObjects.Count > 0)
         {
             GameObject item = this.rangeObjects[0];
-            Vector3 screenPoint = item.transform.position + new Vector3(0,3,0);
-            Vector2 ViewportPosition = Camera.main.WorldToScreenPoint(screenPoint);
-            Vector2 screenPos;
-            if(RectTransformUtility.ScreenPointToLocalPointInRectangle(CanvasRect, ViewportPosition, null, out screenPos))
+            Vector3 worldPoint = item.transform.position + new Vector3(0,3,0);
+            Vector2 screenPoint = Camera.main.WorldToScreenPoint(worldPoint);
+            Vector2 localPoint;
+            if(RectTransformUtility.ScreenPointToLocalPointInRectangle(CanvasRect, screenPoint, null, out localPoint))
             {
-                thisTrans.anchoredPosition = (0.5f * this.CanvasRect.sizeDelta) + screenPos;
+                thisTrans.anchoredPosition = (0.5f * this.CanvasRect.sizeDelta) + localPoint;
             }
         }
     }

@@ -7,9 +7,9 @@ public class WeaponProjectile : MonoBehaviour {
 	float upForce = 0.25f;
 
 	void Start () {
-		GameObject temp = GameObject.Find ("player");
-		if (temp) {
-			target = temp.transform.position;
+		GameObject player = GameObject.Find ("player");
+		if (player) {
+			target = player.transform.position;
 		}
 		GetComponent<CuboldBase> ().changeAnimation ("iddle");
 	}

@@ -321,15 +321,15 @@ public class PlayerController : MonoBehaviour {
 
         Vector3 right = new Vector3(forward.z, 0, -forward.x);
 
-        float v = Input.GetAxis("Horizontal");
-        float h = Input.GetAxis("Vertical");
+        float h = Input.GetAxis("Horizontal");
+        float v = Input.GetAxis("Vertical");
 
         if(!GameSystem.Instance.gameActive || !GameSystem.Instance.characterInput) {
             v = 0;
             h = 0;
         }
 
-        Vector3 move = v * right + h * forward;
+        Vector3 move = h * right + v * forward;
 
         if (move.sqrMagnitude > 1)
             move = move.normalized;
