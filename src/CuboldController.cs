@@ -64,7 +64,6 @@ public class CuboldController : MonoBehaviour {
 	}
 
 	public bool IsGrounded() {
-		float groundRange = GetComponent<Collider>().bounds.extents.y;
 		Collider col = GetComponent<Collider>();
 		return Physics.CheckCapsule(col.bounds.center, new Vector3(col.bounds.center.x,col.bounds.min.y-0.01f,col.bounds.center.z), 0.6f);
 	}
@@ -133,7 +132,6 @@ public class CuboldController : MonoBehaviour {
 		activeWeapon.GetComponent<WeaponTrigger>().isAttacking = true;
 
 		#region swingSword
-		Vector3 right = new Vector3(lookVec.z,0,-lookVec.x);
 		activeWeapon.transform.RotateAround(transform.position, Vector3.up, -90);
 
 		Vector3 tPos = activeWeapon.transform.localPosition;

@@ -79,7 +79,7 @@ public class DestructableController : MonoBehaviour {
 			Debug.Log("PLAYER IS DEAD ...");
 			GetComponent<CuboldController>().disable();
 
-			GameObject copy = (GameObject)GameObject.Instantiate(this.gameObject);
+			GameObject copy = GameObject.Instantiate(this.gameObject);
 			copy.GetComponent<DestructableController>().IsPlayer = false;
 			copy.gameObject.tag = "Untagged";
 			Destroy(copy.GetComponent<PlayerController>());
@@ -106,7 +106,7 @@ public class DestructableController : MonoBehaviour {
 			if(DropHealth > 0) {
 				int val = Random.Range(0,1001);
 				if(val <= DropHealth) {
-					GameObject particle = GameObject.Instantiate(Resources.Load("Items/HpCollectable"), gameObject.transform.position, Quaternion.identity) as GameObject;
+					GameObject.Instantiate(Resources.Load("Items/HpCollectable"), gameObject.transform.position, Quaternion.identity);
 				}
 			}
 			if(GetComponent<SimpleEnemyController>() != null) {
@@ -249,7 +249,7 @@ public class DestructableController : MonoBehaviour {
 							maxTorque = 360;
 						}
 						if(bounceBack > 0.0f) {
-							rigid.AddForce(Vector2.up*bounceBack*((float)Random.Range(10,20)*0.1f), ForceMode.Impulse);
+							rigid.AddForce(Vector2.up*bounceBack*(Random.Range(10,20)*0.1f), ForceMode.Impulse);
 						}
 						rigid.AddTorque(new Vector3(Random.Range(minTorque,maxTorque),Random.Range(minTorque,maxTorque),Random.Range(minTorque,maxTorque)));
 

@@ -18,7 +18,7 @@ public class EnemySpawner : MonoBehaviour {
 	public void respawn() {
 		if(respawnOnGameReset && dead && creating != null && this.gameObject.activeSelf) {
 			if(spawnedObject != null) { GameObject.Destroy(spawnedObject); }
-			spawnedObject = GameObject.Instantiate(creating,this.transform.position,Quaternion.identity, this.transform) as GameObject;
+			spawnedObject = GameObject.Instantiate(creating,this.transform.position,Quaternion.identity, this.transform);
 			DestructableController dstScr =  spawnedObject.GetComponent<DestructableController>();
 			if(dstScr != null) {
 				spawnedObject.GetComponent<DestructableController>().informSpawner = this;

@@ -286,7 +286,6 @@ public class GameSystem : MonoBehaviour
         {
             return;
         }
-        Vector3 positionCam = new Vector3(0, 0, 0);
        
         Vector3 r = CameraAnchor.transform.position;
         Vector3 v = cameraTarget.position;

@@ -71,7 +71,6 @@ public class GroupAi : MonoBehaviour
         {
             if( dist < 10)
             { 
-                float tDist = Ais[i].GetDistanceToTarget();
                 if (Ais[i] == closestAi)
                 {
                      Ais[i].ChangeAction(AI_ACTION.AI_HUNTING);

@@ -79,7 +79,7 @@ public class FrameSheetManager
                     {
                         XmlNode char_node = node.ChildNodes[j];
 
-                        string characterName = ((XmlElement)char_node).GetAttribute("name").ToString();
+                        string characterName = ((XmlElement)char_node).GetAttribute("name");
                         
 
                         Texture2D texture = null;
@@ -126,7 +126,7 @@ public class FrameSheetManager
 
                             if (child.Name == "frame")
                             {
-                                string frameName = ((XmlElement)child).GetAttribute("name").ToString();
+                                string frameName = ((XmlElement)child).GetAttribute("name");
                                 int[] locations = new int[4];
                                 fixpointNames.Clear();
                                 fixpoints.Clear();
@@ -145,7 +145,7 @@ public class FrameSheetManager
                                         string[] r = child_frame.InnerText.Split(',');
                                         if (r.Length == 2)
                                         {
-                                            fixpointNames.Add(((XmlElement)child_frame).GetAttribute("name").ToString());
+                                            fixpointNames.Add(((XmlElement)child_frame).GetAttribute("name"));
                                             int x, y;
                                             int.TryParse(r[0], out x);
                                             int.TryParse(r[1], out y);
@@ -155,7 +155,7 @@ public class FrameSheetManager
 
                                 }
 
-                                objectScaling = 1f/((float)scaling);
+                                objectScaling = 1f/scaling;
                                 Mesh mesh = texture ? createMesh(texture, locations[0]*scaling, locations[1]*scaling, locations[2]*scaling, locations[3]*scaling, thickness, true, true, true, true) : null;
                                 if (mesh)
                                 {
@@ -177,14 +177,14 @@ public class FrameSheetManager
 
                             if (child.Name == "animation")
                             {
-                                string animationName = ((XmlElement)child).GetAttribute("name").ToString();
+                                string animationName = ((XmlElement)child).GetAttribute("name");
                                 List<string> frames = new List<string>();
                                 for(int ic2=0; ic2<child.ChildNodes.Count; ++ic2) 
                                 {
                                     XmlNode child_anim = child.ChildNodes[ic2];
                                     if(child_anim.Name == "add")
                                     {
-                                        frames.Add(((XmlElement)child_anim).GetAttribute("id").ToString());
+                                        frames.Add(((XmlElement)child_anim).GetAttribute("id"));
                                         
                                     }
                                 }//for
@@ -222,7 +222,7 @@ public class FrameSheetManager
         int startY = (int)textureSource.y;
         int endX = startX + (int)textureSource.width;
         int endY = startY + (int)textureSource.height;
-        objectScaling = 1.0f / ((float)textureScaling);
+        objectScaling = 1.0f / textureScaling;
 
         Mesh mesh = createMesh(texture, startX * textureScaling, startY * textureScaling, endX * textureScaling, endY * textureScaling, d, CreateTopSide, CreateBottomSide, CreateLeftSide, CreateRightSide);
         if (mesh != null)
@@ -256,8 +256,8 @@ public class FrameSheetManager
         for (int i = 0; i < texture_size; ++i)
             visitFlag[i] = false;
 
-        tUnitX = (1f / (float)createFrom.width);
-        tUnitY = (1f / (float)createFrom.height);
+        tUnitX = (1f / createFrom.width);
+        tUnitY = (1f / createFrom.height);
 
         //for each pixel search corresponding faces
         //faces are done by running to the right and finding all pixels until already visited or cancelled
@@ -428,25 +428,25 @@ public class FrameSheetManager
         //uv
         x += shiftX;
         y += shiftY;
-        newUV.Add(new Vector2(tUnitX * (float)x, tUnitY * (float)y));
-        newUV.Add(new Vector2(tUnitX * (float)x + sizeX * tUnitX, tUnitY * (float)y));
-        newUV.Add(new Vector2(tUnitX * (float)x + sizeX * tUnitX, tUnitY * (float)y + tUnitY * sizeY));
-        newUV.Add(new Vector2(tUnitX * (float)x, tUnitY * (float)y + tUnitY * sizeY));
+        newUV.Add(new Vector2(tUnitX * x, tUnitY * y));
+        newUV.Add(new Vector2(tUnitX * x + sizeX * tUnitX, tUnitY * y));
+        newUV.Add(new Vector2(tUnitX * x + sizeX * tUnitX, tUnitY * y + tUnitY * sizeY));
+        newUV.Add(new Vector2(tUnitX * x, tUnitY * y + tUnitY * sizeY));
 
         //for the other sides too
-        newUV.Add(new Vector2(tUnitX * (float)x, tUnitY * (float)y));
-        newUV.Add(new Vector2(tUnitX * (float)x + sizeX * tUnitX, tUnitY * (float)y));
-        newUV.Add(new Vector2(tUnitX * (float)x + sizeX * tUnitX, tUnitY * (float)y + tUnitY * sizeY));
-        newUV.Add(new Vector2(tUnitX * (float)x, tUnitY * (float)y + tUnitY * sizeY));
+        newUV.Add(new Vector2(tUnitX * x, tUnitY * y));
+        newUV.Add(new Vector2(tUnitX * x + sizeX * tUnitX, tUnitY * y));
+        newUV.Add(new Vector2(tUnitX * x + sizeX * tUnitX, tUnitY * y + tUnitY * sizeY));
+        newUV.Add(new Vector2(tUnitX * x, tUnitY * y + tUnitY * sizeY));
 
-        newUV.Add(new Vector2(tUnitX * (float)x, tUnitY * (float)y));
-        newUV.Add(new Vector2(tUnitX * (float)x + sizeX * tUnitX, tUnitY * (float)y));
-        newUV.Add(new Vector2(tUnitX * (float)x + sizeX * tUnitX, tUnitY * (float)y + tUnitY * sizeY));
-        newUV.Add(new Vector2(tUnitX * (float)x, tUnitY * (float)y + tUnitY * sizeY));
+        newUV.Add(new Vector2(tUnitX * x, tUnitY * y));
+        newUV.Add(new Vector2(tUnitX * x + sizeX * tUnitX, tUnitY * y));
+        newUV.Add(new Vector2(tUnitX * x + sizeX * tUnitX, tUnitY * y + tUnitY * sizeY));
+        newUV.Add(new Vector2(tUnitX * x, tUnitY * y + tUnitY * sizeY));
 
-        newUV.Add(new Vector2(tUnitX * (float)x, tUnitY * (float)y));
-        newUV.Add(new Vector2(tUnitX * (float)x + sizeX * tUnitX, tUnitY * (float)y));
-        newUV.Add(new Vector2(tUnitX * (float)x + sizeX * tUnitX, tUnitY * (float)y + tUnitY * sizeY));
-        newUV.Add(new Vector2(tUnitX * (float)x, tUnitY * (float)y + tUnitY * sizeY));
+        newUV.Add(new Vector2(tUnitX * x, tUnitY * y));
+        newUV.Add(new Vector2(tUnitX * x + sizeX * tUnitX, tUnitY * y));
+        newUV.Add(new Vector2(tUnitX * x + sizeX * tUnitX, tUnitY * y + tUnitY * sizeY));
+        newUV.Add(new Vector2(tUnitX * x, tUnitY * y + tUnitY * sizeY));
     }
 }

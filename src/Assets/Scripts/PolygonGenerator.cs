@@ -156,8 +156,8 @@ public class PolygonGenerator : MonoBehaviour
         {
             visitedPixel[i] = false;
         }
-        tUnitX = 1.0f / (float)createFrom.width;
-        tUnitY = 1.0f / (float)createFrom.height;
+        tUnitX = 1.0f / createFrom.width;
+        tUnitY = 1.0f / createFrom.height;
 
         //Iterate through whole texture
         for(int x = 0; x < createFrom.width; x++ )

@@ -74,8 +74,6 @@ public class ProcessQueueManager : MonoBehaviour {
 
 	IEnumerator process_showTextBox(string speaker, string message, bool closeOnEnd, TextBoxController controller, bool waitUntilDone = true)
 	{
-		float time = 1.0f;
-
 		if (controller.IsOpen () == false)
 			controller.OpenBox ();
 		controller.ChangeText (message);
