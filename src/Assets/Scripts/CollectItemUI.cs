@@ -23,11 +23,11 @@ public class CollectItemUI : MonoBehaviour
         this.img.enabled = true;
     }
 
-    public void RemoveRangeObject(GameObject addObject)
+    public void RemoveRangeObject(GameObject removeObject)
     {
         for(int i = 0; i < this.rangeObjects.Count;i++)
         {
-            if(this.rangeObjects[i] == addObject)
+            if(this.rangeObjects[i] == removeObject)
             {
                 this.rangeObjects.RemoveAt(i);
             }
