@@ -193,7 +193,6 @@ public class ProcessQueueManager : MonoBehaviour {
 
 	public void MoveObject(GameObject obj, Vector3 posTo, float time, int speedType, bool waitUntilDone = false)
 	{
-		#pragma warning disable 0618
 		ProcessElement element = new ProcessElement ();
 		element.id = 5;
 		element.WaitUntilDone = waitUntilDone;
@@ -233,7 +232,6 @@ public class ProcessQueueManager : MonoBehaviour {
 
 	public void RotateObject(GameObject obj, Quaternion quat, float time, int speedType, bool waitUntilDone = false)
 	{
-		#pragma warning disable 0618
 		ProcessElement element = new ProcessElement ();
 		element.id = 9;
 		element.WaitUntilDone = waitUntilDone;
@@ -247,7 +245,6 @@ public class ProcessQueueManager : MonoBehaviour {
 
 	public void SpawnObject(GameObject obj, Vector3 position, Vector3 rot)
 	{
-		#pragma warning disable 0618
 		ProcessElement element = new ProcessElement ();
 		element.id = 10;
 		element.WaitUntilDone = false;
@@ -260,7 +257,6 @@ public class ProcessQueueManager : MonoBehaviour {
 
 	public void ChangeGameState(bool CharacterInput)
 	{
-		#pragma warning disable 0618
 		ProcessElement element = new ProcessElement ();
 		element.id = 11;
 		element.WaitUntilDone = false;
